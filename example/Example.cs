@@ -130,10 +130,9 @@ public static class Example {
         Wait (1);
     }
 
-    // the cell a piece stands on, as a player sees it
-    public static int[] Cell (GameObject piece) {
-        Vector3 p = piece.transform.position;
-        return new int[] { Mathf.RoundToInt ((p.x + 2.8f) / 0.8f), Mathf.RoundToInt ((p.z + 2.8f) / 0.8f) };
+    // the piece that stands on board column col, row row, as a player sees it, or null
+    public static GameObject At (int col, int row) {
+        return Host.objects.Find (o => o.tag.StartsWith ("Pul") && Mathf.RoundToInt ((o.transform.position.x + 2.8f) / 0.8f) == col && Mathf.RoundToInt ((o.transform.position.z + 2.8f) / 0.8f) == row);
     }
 
     static string Look (GameObject o) {
@@ -166,20 +165,14 @@ public static class Example {
     }
 
     static void Print (Dictionary<string, string> before) {
-        char[,] cells = new char [8, 8];
-        foreach (GameObject o in Host.objects) {
-            if (o.tag == "PulA" || o.tag == "PulB") {
-                int[] cell = Cell (o);
-                Material m = o.GetComponent<Renderer> ().material;
-                bool held = m == game.playerAMatHolded || m == game.playerBMatHolded;
-                cells [cell [0], cell [1]] = held ? char.ToLower (o.tag [3]) : o.tag [3];
-            }
-        }
         Console.WriteLine ("   0 1 2 3 4 5 6 7   (a, b: the held piece)");
         for (int r = 7; r >= 0; r--) {
             string line = " " + r;
             for (int c = 0; c < 8; c++) {
-                line += " " + (cells [c, r] == 0 ? '.' : cells [c, r]);
+                GameObject piece = At (c, r);
+                Material m = piece != null ? piece.GetComponent<Renderer> ().material : null;
+                bool held = m == game.playerAMatHolded || m == game.playerBMatHolded;
+                line += " " + (piece == null ? '.' : held ? char.ToLower (piece.tag [3]) : piece.tag [3]);
             }
             Console.WriteLine (line);
         }

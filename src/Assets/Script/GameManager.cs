@@ -1138,7 +1138,23 @@ public class GameManager : MonoBehaviour {
     }
 
     int PieceWithLongestJump (int p) {
-        return p;
+        GameObject[] pullarA = GameObject.FindGameObjectsWithTag ("PulA");
+        int longest = -1, longestPiece = p;
+        for (int i = 0; i < pullarA.Length; i++) {
+            int b = (p + i) % pullarA.Length;
+            int c = (int)((0.4f - pullarA [b].transform.localPosition.x) / 0.1f);
+            int r = (int)((0.4f + pullarA [b].transform.localPosition.z) / 0.1f);
+            int depthout;
+            depthglobal = 0;
+            ForwardSideMoveList (false, c, r, new List<ColRow> (), 0, out depthout);
+            if (depthglobal > longest) {
+                longest = depthglobal;
+                longestPiece = b;
+            }
+        }
+        ColRowListGlobal.Clear ();
+        depthglobal = 0;
+        return longestPiece;
     }
 
     bool GameOver () {
