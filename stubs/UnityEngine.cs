@@ -370,7 +370,7 @@ namespace UnityEngine {
         static int frame;
         static double time;
 
-        // every object goes, the scene is built again and Awake runs on each behaviour; static fields stay
+        // every object goes with its coroutines, the scene is built again and Awake runs on each behaviour; static fields stay
         public static void LoadScene (string name) {
             objects.Clear ();
             routines.Clear ();
