@@ -156,11 +156,11 @@ public static class Example {
         return looks;
     }
 
-    static string TextOf (string name) {
+    public static string TextOf (string name) {
         return Find (name).GetComponent<TextMesh> ().text;
     }
 
-    static bool Shown (string name) {
+    public static bool Shown (string name) {
         return Find (name).GetComponent<Renderer> ().enabled;
     }
 

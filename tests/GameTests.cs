@@ -16,19 +16,12 @@ public class GameTests {
 
     const string REWARDED = "AdMob shows RewardBasedVideoAd|Unity Ads shows rewardedVideo";
 
-    static string Text (string name) {
-        return Example.Find (name).GetComponent<TextMesh> ().text;
-    }
-
-    static bool Shown (string name) {
-        return Example.Find (name).GetComponent<Renderer> ().enabled;
-    }
-
     static HashSet<(int, int)> Cells (string tag) {
         HashSet<(int, int)> cells = new HashSet<(int, int)> ();
         for (int c = 0; c < 8; c++) {
             for (int r = 0; r < 8; r++) {
-                if (Example.At (c, r) != null && Example.At (c, r).tag == tag) {
+                GameObject piece = Example.At (c, r);
+                if (piece != null && piece.tag == tag) {
                     cells.Add ((c, r));
                 }
             }
@@ -83,12 +76,12 @@ public class GameTests {
     [Fact]
     public void GameStartsWithATurn () {
         Assert.True (GameManager.itsTurnA);
-        Assert.True (Shown ("PlayerATurn"));
-        Assert.False (Shown ("PlayerBTurn"));
-        Assert.Equal ("GUEST", Text ("PlayerAName"));
-        Assert.Equal ("HOST", Text ("PlayerBName"));
-        Assert.Equal ("0", Text ("PlayerAScore"));
-        Assert.Equal ("0", Text ("PlayerBScore"));
+        Assert.True (Example.Shown ("PlayerATurn"));
+        Assert.False (Example.Shown ("PlayerBTurn"));
+        Assert.Equal ("GUEST", Example.TextOf ("PlayerAName"));
+        Assert.Equal ("HOST", Example.TextOf ("PlayerBName"));
+        Assert.Equal ("0", Example.TextOf ("PlayerAScore"));
+        Assert.Equal ("0", Example.TextOf ("PlayerBScore"));
     }
 
     [Fact]
@@ -118,14 +111,14 @@ public class GameTests {
         Assert.Null (Example.At (2, 4));
         Taps ("5 0;4 0;2 5;3 5;4 0;5 0;0 7;0 5");
         Assert.True (GameManager.itsTurnA);
-        Assert.True (Shown ("TurnTimerTextA"));
+        Assert.True (Example.Shown ("TurnTimerTextA"));
         Taps ("2 5;2 4");
         Assert.Null (Example.At (2, 4));
         Assert.Equal ("PulA", Example.At (2, 5).tag);
         Assert.True (GameManager.itsTurnA);
         Taps ("2 5");
         Assert.False (GameManager.itsTurnA);
-        Assert.False (Shown ("TurnTimerTextA"));
+        Assert.False (Example.Shown ("TurnTimerTextA"));
         Taps ("5 0;4 0;1 6;3 6");
         Assert.True (GameManager.itsTurnA);
         Example.Wait (5);
@@ -141,11 +134,11 @@ public class GameTests {
             Example.Wait (5);
         });
         Assert.NotSame (game, Example.game);
-        Assert.Equal ("1", Text ("PlayerAScore"));
+        Assert.Equal ("1", Example.TextOf ("PlayerAScore"));
         Assert.Equal (1, PlayerPrefs.GetInt ("playerAScoreInt", 0));
         Assert.Equal (1, PlayerPrefs.GetInt ("lastWinnerIsA", 0));
         Assert.False (GameManager.itsTurnA);
-        Assert.True (Shown ("PlayerBTurn"));
+        Assert.True (Example.Shown ("PlayerBTurn"));
         Assert.Equal ("PulA", Example.At (0, 5).tag);
         Assert.Matches (REWARDED, output);
     }
@@ -154,7 +147,7 @@ public class GameTests {
     public void PlayingAgainstTheDevice () {
         Example.Tap ("MenuButton");
         Example.Tap ("PlaymodeButton");
-        Assert.Equal ("DEVICE", Text ("PlayerAName"));
+        Assert.Equal ("DEVICE", Example.TextOf ("PlayerAName"));
         HashSet<(int, int)> before = Cells ("PulA");
         Taps ("2 5;2 4");
         Assert.Same (Example.game.playerAMatUnholded, Example.At (2, 5).GetComponent<Renderer> ().material);
@@ -165,7 +158,7 @@ public class GameTests {
         Assert.True (to.Item1 >= from.Item1 && to.Item2 <= from.Item2);
         Assert.False (GameManager.itsTurnA);
         Example.Tap ("PlaymodeButton");
-        Assert.Equal ("GUEST", Text ("PlayerAName"));
+        Assert.Equal ("GUEST", Example.TextOf ("PlayerAName"));
     }
 
     [Fact]
@@ -222,14 +215,14 @@ public class GameTests {
 
     [Fact]
     public void TurnWaitTime () {
-        Assert.Equal ("5", Text ("TurnWaitTimeText"));
+        Assert.Equal ("5", Example.TextOf ("TurnWaitTimeText"));
         foreach (int seconds in new[] { 7, 9, 3 }) {
             Example.Tap ("WaitTimeButton");
-            Assert.Equal (seconds.ToString (), Text ("TurnWaitTimeText"));
+            Assert.Equal (seconds.ToString (), Example.TextOf ("TurnWaitTimeText"));
             Assert.Equal (seconds, PlayerPrefs.GetInt ("TurnWaitTime", 0));
         }
         JumpWithTimerRunning ();
-        Assert.Equal ("2", Text ("TurnTimerTextA"));
+        Assert.Equal ("2", Example.TextOf ("TurnTimerTextA"));
         Example.Wait (3);
         Assert.False (GameManager.itsTurnA);
     }
@@ -294,7 +287,7 @@ public class GameTests {
     public void Exit () {
         PlayerPrefs.SetInt ("playerAScoreInt", 2);
         Example.Load ();
-        Assert.Equal ("2", Text ("PlayerAScore"));
+        Assert.Equal ("2", Example.TextOf ("PlayerAScore"));
         Example.Tap ("ExitButton");
         Example.Wait (3);
         Assert.Equal (0, PlayerPrefs.GetInt ("playerAScoreInt", 1));
