@@ -124,6 +124,12 @@ public class GameTests {
         Example.Wait (5);
         Assert.False (GameManager.itsTurnA);
         Assert.Equal ("PulA", Example.At (3, 6).tag);
+        // B ends its jump early and A jumps at once: A's timer still runs its whole wait
+        Taps ("7 0;5 0;5 0;2 5;0 5");
+        Example.Wait (3);
+        Assert.True (GameManager.itsTurnA);
+        Example.Wait (2);
+        Assert.False (GameManager.itsTurnA);
     }
 
     [Fact]
@@ -157,8 +163,27 @@ public class GameTests {
         ((int, int) from, (int, int) to) = Moved ("PulA", before);
         Assert.True (to.Item1 >= from.Item1 && to.Item2 <= from.Item2);
         Assert.False (GameManager.itsTurnA);
+        // the menu opens and closes while the device's move is pending: it moves once, and B's next taps are B's
+        Taps ("5 0;4 0");
+        Example.Tap ("MenuButton");
+        Example.Tap ("ResumeButton");
+        Example.Wait (4);
+        // a jump of the device's may wait out its turn timer
+        for (int i = 0; i < 15 && GameManager.itsTurnA; i++) {
+            Example.Wait (1);
+        }
+        before = Cells ("PulB");
+        Taps ("5 1;5 0");
+        Assert.Equal (((5, 1), (5, 0)), Moved ("PulB", before));
+        // two players again while the device's move is pending: the device's move is dropped, and the resume tap closes the menu
+        before = Cells ("PulA");
+        Example.Tap ("MenuButton");
         Example.Tap ("PlaymodeButton");
         Assert.Equal ("GUEST", Example.TextOf ("PlayerAName"));
+        Example.Tap ("ResumeButton");
+        Example.Wait (3);
+        Assert.Equal (-10, Example.Find ("MenuArea").transform.position.x);
+        Assert.Equal (before, Cells ("PulA"));
     }
 
     [Fact]

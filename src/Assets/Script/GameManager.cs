@@ -80,6 +80,7 @@ public class GameManager : MonoBehaviour {
     public GameObject helpPlane;
 
     int computerMode; // 0 player, 1 device
+    bool computerMoveRunning;
     int PLAYMODE_COUNT = 2;
 
     GameObject computerHitObj;
@@ -251,6 +252,7 @@ public class GameManager : MonoBehaviour {
 
     void UpdateTurn () {
         turnCountForAd++;
+        computerMoveRunning = false;
         if (GameOver()) {
             GameOverAnimation ();
         } else {
@@ -620,7 +622,7 @@ public class GameManager : MonoBehaviour {
         float turnWait = (float)TurnWaitTime;
         turnCounterRunning = true;
         turnT = 0f;
-        while (turnT < turnWait) {
+        while (turnCounterRunning && turnT < turnWait) {
             turnT += Time.deltaTime;
             turnTimerText.GetComponent<TextMesh> ().text = Mathf.RoundToInt (turnWait - turnT).ToString ();
             yield return 0;
@@ -723,6 +725,7 @@ public class GameManager : MonoBehaviour {
     }
 
     void DoComputerMove (bool continuing) {
+        computerMoveRunning = true;
         if (!continuing) {
             ColRowListGlobal = new List<ColRow> (); 
         }
@@ -870,9 +873,17 @@ public class GameManager : MonoBehaviour {
     IEnumerator DoComputerMove_inner_inner (bool continuing, GameObject pul, int col, int row) {
         print (string.Format ("DoComputerMove coroutine {0} {1}", col, row));
         yield return (new WaitForSeconds (1f));
+        if (computerMode == 0) {
+            computerMoveRunning = false;
+            yield break;
+        }
         if (!continuing) {
             computerHitObj = pul;
             yield return (new WaitForSeconds (1f));
+            if (computerMode == 0) {
+                computerMoveRunning = false;
+                yield break;
+            }
         }
         tahtaHitCol = col + 0.5f;
         tahtaHitRow = row + 0.5f;
@@ -1280,7 +1291,7 @@ public class GameManager : MonoBehaviour {
             }
         }
         if (!movein) {
-            if (itsTurnA && computerMode != 0) {
+            if (itsTurnA && computerMode != 0 && !computerMoveRunning) {
                 DoComputerMove (false);
             }
         }
