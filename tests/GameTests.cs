@@ -198,6 +198,13 @@ public class GameTests {
             Assert.Same (mats [i], Mat ("DifficultyButton"));
             Assert.Equal (new[] { 2, 3, 1 } [i], PlayerPrefs.GetInt ("difficultyMode", 0));
         }
+        // the level stays through a start in two-player mode
+        Example.Tap ("DifficultyButton");
+        Example.Tap ("DifficultyButton");
+        Example.Tap ("PlaymodeButton");
+        Example.Load ();
+        Example.Tap ("PlaymodeButton");
+        Assert.Same (Example.game.difficulty3Mat, Mat ("DifficultyButton"));
     }
 
     [Fact]

@@ -139,7 +139,9 @@ public class GameManager : MonoBehaviour {
         playerBScore.GetComponent<TextMesh>().text = playerBScoreInt.ToString();
 
         difficultyMode = PlayerPrefs.GetInt("difficultyMode", 1);
-        difficultyMode--;
+        if (computerMode != 0) {
+            difficultyMode--;
+        }
         PlayerPrefs.SetInt("difficultyMode", difficultyMode);
         DifficultyButtonPressed();
 
