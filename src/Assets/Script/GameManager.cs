@@ -731,9 +731,9 @@ public class GameManager : MonoBehaviour {
         if (!continuing) {
             ColRowListGlobal = new List<ColRow> (); 
         }
-        StartCoroutine (DoComputerMove_inner(continuing));
+        StartCoroutine (ChooseComputerMove(continuing));
     }
-    IEnumerator DoComputerMove_inner (bool continuing) {
+    IEnumerator ChooseComputerMove (bool continuing) {
         yield return (new WaitForSeconds (0.5f));
 
         bool motionDone = false;
@@ -790,7 +790,7 @@ public class GameManager : MonoBehaviour {
                 }
 
                 if (result) {
-                    StartCoroutine (DoComputerMove_inner_inner (continuing, pul, col, row));
+                    StartCoroutine (TapComputerMove (continuing, pul, col, row));
                     motionDone = true;
                     break;
                 } else {
@@ -818,7 +818,7 @@ public class GameManager : MonoBehaviour {
                                         result2 = BackSideMove(continuing, cc, rr, out col, out row);
 
                                         if (result2) {
-                                            StartCoroutine (DoComputerMove_inner_inner (continuing, pul, col, row));
+                                            StartCoroutine (TapComputerMove (continuing, pul, col, row));
                                             motionDone = true;
                                             b = pullarA.Length;
                                             cc = -1;
@@ -845,7 +845,7 @@ public class GameManager : MonoBehaviour {
                                         result2 = BackSideMove(continuing, cc, rr, out col, out row);
 
                                         if (result2) {
-                                            StartCoroutine (DoComputerMove_inner_inner (continuing, pul, col, row));
+                                            StartCoroutine (TapComputerMove (continuing, pul, col, row));
                                             motionDone = true;
                                             b = pullarA.Length;
                                             cc = 8;
@@ -872,7 +872,7 @@ public class GameManager : MonoBehaviour {
         }
     }
 
-    IEnumerator DoComputerMove_inner_inner (bool continuing, GameObject pul, int col, int row) {
+    IEnumerator TapComputerMove (bool continuing, GameObject pul, int col, int row) {
         print (string.Format ("DoComputerMove coroutine {0} {1}", col, row));
         yield return (new WaitForSeconds (1f));
         if (computerMode == 0) {
