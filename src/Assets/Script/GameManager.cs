@@ -12,7 +12,7 @@ public class GameManager : MonoBehaviour {
     public Material turnAIndicatorMat;
     public Material turnBIndicatorMat;
 
-    static string DEFAULT_COMPUTER_EASY = "DEVICE";
+    static string DEFAULT_COMPUTER = "DEVICE";
     static string DEFAULT_PLAYER_A = "GUEST";
     static string DEFAULT_PLAYER_B = "HOST";
     public static string playerANameStr = DEFAULT_PLAYER_A;
@@ -681,7 +681,7 @@ public class GameManager : MonoBehaviour {
             playmodeBtn.GetComponent<Renderer>().material = playmodePlayerMat;
             difficultyBtn.GetComponent<Renderer>().material = difficulty0Mat;
         } else {
-            playerAName.GetComponent<TextMesh>().text = DEFAULT_COMPUTER_EASY;
+            playerAName.GetComponent<TextMesh>().text = DEFAULT_COMPUTER;
             playmodeBtn.GetComponent<Renderer>().material = playmodeDeviceMat;
 
             if (difficultyMode <= 0) {
