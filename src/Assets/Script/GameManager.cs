@@ -903,25 +903,25 @@ public class GameManager : MonoBehaviour {
         int destination2 = (styleRight) ? 6 : 1;
         int destination3 = (styleRight) ? 5 : 2;
 
-        int destination, i;
+        int colLimit, i;
 
         bool colmovement;
 
         colmovement = (styleRight) ? ((c + r) < 7) : (c > r);
 
-        destination = destination1;
+        colLimit = destination1;
         if (pieces [destination1, 0] == -1 && pieces [destination1, 1] == -1 && pieces [destination1, 2] == -1) {
-            destination = destination2;
+            colLimit = destination2;
             if (pieces [destination2, 0] == -1 && pieces [destination2, 1] == -1 && pieces [destination2, 2] == -1) {
-                destination = destination3;
+                colLimit = destination3;
             }
         }
-        int destination5;
-        destination5 = 0;
+        int rowLimit;
+        rowLimit = 0;
         if (pieces [destination1, 0] == -1 && pieces [destination2, 0] == -1 && pieces [destination3, 0] == -1) {
-            destination5 = 1;
+            rowLimit = 1;
             if (pieces [destination1, 1] == -1 && pieces [destination2, 1] == -1 && pieces [destination3, 1] == -1) {
-                destination5 = 2;
+                rowLimit = 2;
             }
         }
         int destination2Col         = styleRight ? (c + 2) : (c - 2);
@@ -931,7 +931,7 @@ public class GameManager : MonoBehaviour {
         int incremental             = 0;
         for (i = 0; i < 2; i++) {
             if (colmovement) {
-                if (styleRight && destination2Col <= destination || !styleRight && destination2Col >= destination) {
+                if (styleRight && destination2Col <= colLimit || !styleRight && destination2Col >= colLimit) {
                     if (pieces [destination2Col, r] == 0 && pieces [colEnd, r] != 0) {
                         col = destination2Col;
                         row = r;
@@ -954,7 +954,7 @@ public class GameManager : MonoBehaviour {
                     }
                 }
                 if (!continuing) {
-                    if (styleRight && colEnd <= destination || !styleRight && colEnd >= destination) {
+                    if (styleRight && colEnd <= colLimit || !styleRight && colEnd >= colLimit) {
                         if (pieces [colEnd, r] == 0) {
                             col = colEnd;
                             row = r;
@@ -973,7 +973,7 @@ public class GameManager : MonoBehaviour {
                     }
                 }
             } else {
-                if (destination2Row >= destination5 && pieces [c, destination2Row] == 0 && pieces [c, rowEnd] != 0) {
+                if (destination2Row >= rowLimit && pieces [c, destination2Row] == 0 && pieces [c, rowEnd] != 0) {
                     col = c;
                     row = destination2Row;
                     result = true;
@@ -993,7 +993,7 @@ public class GameManager : MonoBehaviour {
                     depthout = depthout - incremental;
                     ColRowList.RemoveAt (ColRowList.Count - 1);
                 }
-                if (!continuing && rowEnd >= destination5 && pieces [c, rowEnd] == 0) {
+                if (!continuing && rowEnd >= rowLimit && pieces [c, rowEnd] == 0) {
                     col = c;
                     row = rowEnd;
                     result = true;
@@ -1019,24 +1019,24 @@ public class GameManager : MonoBehaviour {
         int destination2 = (styleRight) ? 6 : 1;
         int destination3 = (styleRight) ? 5 : 2;
 
-        int destination, destination4, destination2Col, destination2Row, colEnd, rowEnd;
+        int rowLimit, colLimit, destination2Col, destination2Row, colEnd, rowEnd;
         bool colmovement;
 
         colmovement = (styleRight) ? ((c + r) < 7) : (c > r);
 
-        destination4 = destination1;
+        colLimit = destination1;
         if (pieces [destination1, 0] == -1 && pieces [destination1, 1] == -1 && pieces [destination1, 2] == -1) {
-            destination4 = destination2;
+            colLimit = destination2;
             if (pieces [destination2, 0] == -1 && pieces [destination2, 1] == -1 && pieces [destination2, 2] == -1) {
-                destination4 = destination3;
+                colLimit = destination3;
             }
         }
 
-        destination = 0;
+        rowLimit = 0;
         if (pieces [destination1, 0] == -1 && pieces [destination2, 0] == -1 && pieces [destination3, 0] == -1) {
-            destination = 1;
+            rowLimit = 1;
             if (pieces [destination1, 1] == -1 && pieces [destination2, 1] == -1 && pieces [destination3, 1] == -1) {
-                destination = 2;
+                rowLimit = 2;
             }
         }
 
@@ -1049,7 +1049,7 @@ public class GameManager : MonoBehaviour {
         int i;
         for (i = 0; i < 2; i++) {
             if (colmovement) {
-                if (styleRight && destination2Col <= destination4 || !styleRight && destination2Col >= destination4) {
+                if (styleRight && destination2Col <= colLimit || !styleRight && destination2Col >= colLimit) {
                     if (pieces [destination2Col, r] == 0 && pieces [colEnd, r] != 0) {
                         col = destination2Col;
                         row = r;
@@ -1057,7 +1057,7 @@ public class GameManager : MonoBehaviour {
                     }
                 }
                 if (!continuing) {
-                    if (styleRight && colEnd <= destination4 || !styleRight && colEnd >= destination4) {
+                    if (styleRight && colEnd <= colLimit || !styleRight && colEnd >= colLimit) {
                         if (pieces [colEnd, r] == 0) {
                             col = colEnd;
                             row = r;
@@ -1066,7 +1066,7 @@ public class GameManager : MonoBehaviour {
                     }
                 }
             } else {
-                if (destination2Row >= destination &&
+                if (destination2Row >= rowLimit &&
                     pieces [c, destination2Row] == 0 &&
                     pieces [c, rowEnd] != 0) {
                     col = c;
@@ -1074,7 +1074,7 @@ public class GameManager : MonoBehaviour {
                     return true;
                 }
                 if (!continuing &&
-                    rowEnd >= destination &&
+                    rowEnd >= rowLimit &&
                     pieces [c, rowEnd] == 0) {
                     col = c;
                     row = rowEnd;
@@ -1093,14 +1093,14 @@ public class GameManager : MonoBehaviour {
         int destination2 = (styleRight) ? 1 : 6;
         int destination3 = (styleRight) ? 2 : 5;
 
-        int destination, destination4, destination2Col, destination2Row, colEnd, rowEnd;
+        int rowLimit, colLimit, destination2Col, destination2Row, colEnd, rowEnd;
         bool colmovement;
 
         colmovement = (!styleRight) ? ((c + r) < 7) : (c > r);
 
-        destination4 = destination1;
+        colLimit = destination1;
 
-        destination = 7;
+        rowLimit = 7;
 
         destination2Col = (styleRight) ? (c - 2) : (c + 2);
         destination2Row = r+2;
@@ -1111,7 +1111,7 @@ public class GameManager : MonoBehaviour {
         int i;
         for (i = 0; i < 2; i++) {
             if (colmovement) {
-                if (styleRight && destination2Col >= destination4 || !styleRight && destination2Col <= destination4) {
+                if (styleRight && destination2Col >= colLimit || !styleRight && destination2Col <= colLimit) {
                     if (pieces [destination2Col, r] == 0 && pieces [colEnd, r] != 0) {
                         col = destination2Col;
                         row = r;
@@ -1119,7 +1119,7 @@ public class GameManager : MonoBehaviour {
                     }
                 }
                 if (!continuing) {
-                    if (styleRight && colEnd >= destination4 || !styleRight && colEnd <= destination4) {
+                    if (styleRight && colEnd >= colLimit || !styleRight && colEnd <= colLimit) {
                         if (pieces [colEnd, r] == 0) {
                             col = colEnd;
                             row = r;
@@ -1128,7 +1128,7 @@ public class GameManager : MonoBehaviour {
                     }
                 }
             } else {
-                if (destination2Row <= destination &&
+                if (destination2Row <= rowLimit &&
                     pieces [c, destination2Row] == 0 &&
                     pieces [c, rowEnd] != 0) {
                     col = c;
@@ -1136,7 +1136,7 @@ public class GameManager : MonoBehaviour {
                     return true;
                 }
                 if (!continuing &&
-                    rowEnd <= destination &&
+                    rowEnd <= rowLimit &&
                     pieces [c, rowEnd] == 0) {
                     col = c;
                     row = rowEnd;
