@@ -621,7 +621,7 @@ public class GameManager : MonoBehaviour {
     }
         
     IEnumerator TurnCounter() {
-        float turnWait = (float)TurnWaitTime;
+        float turnWait = TurnWaitTime;
         turnCounterRunning = true;
         turnT = 0f;
         while (turnCounterRunning && turnT < turnWait) {
@@ -1350,10 +1350,10 @@ public class GameManager : MonoBehaviour {
 
     void BackfotoButtonPressed () {
         backfotoIndex++;
-        backfotoIndex %= ((TextureRandomizer)GetComponent (typeof(TextureRandomizer))).availableTextures.Length;
+        backfotoIndex %= GetComponent<TextureRandomizer> ().availableTextures.Length;
         PlayerPrefs.SetInt("backfotoIndex", backfotoIndex);
-        ((TextureRandomizer)GetComponent (typeof(TextureRandomizer))).ChangeTexture ();
-        ((TextureRandomizer)(BackfotoButtonImage.GetComponent (typeof(TextureRandomizer)))).ChangeTexture ();
+        GetComponent<TextureRandomizer> ().ChangeTexture ();
+        BackfotoButtonImage.GetComponent<TextureRandomizer> ().ChangeTexture ();
     }
 
     void PlayerAColorButtonPressed ()
