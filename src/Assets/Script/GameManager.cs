@@ -761,7 +761,7 @@ public class GameManager : MonoBehaviour {
             pul = pullarA [p];
             int c = (int)((0.4f - pul.transform.localPosition.x) / 0.1f);
             int r = (int)((0.4f + pul.transform.localPosition.z) / 0.1f);
-            print (string.Format("c:{0}, r:{1}; {2} {3}", (int)((0.4f - pul.transform.localPosition.x) / 0.1f),(int)((0.4f + pul.transform.localPosition.z) / 0.1f),pieces [c, r],piecesCopy [c, r]));
+            print (string.Format("c:{0}, r:{1}; {2} {3}", c, r,pieces [c, r],piecesCopy [c, r]));
 
             if (piecesCopy [c, r] == -1) {
                 bool result = false;
@@ -891,7 +891,7 @@ public class GameManager : MonoBehaviour {
         tahtaHitRow = row + 0.5f;
         computerHitObj = GameObject.FindGameObjectWithTag ("Tahta");
         yield return (new WaitForSeconds (1f));
-        print (string.Format ("DoComputerMove coroutine end")); 
+        print ("DoComputerMove coroutine end"); 
     }
 
     bool ForwardSideMoveList (bool continuing, int c, int r, List<ColRow> ColRowList, int depthin, out int depthout) {
